@@ -18,14 +18,14 @@ namespace SportsTree.CoreLibrary.Parsers;
 public class CricHdParser
 {private string baseUrl = "https://www.crichd.live";
     /// <summary>
-    /// Captures the slug between "live/" and "-live-stream" or "-streaming" in a channel URL.
+    /// Captures the slug between "/live/" and "-live-stream" or "-streaming" in a channel URL.
     /// </summary>
-    private string nameRegex = "(?<=live\\/)(.*)(?=-live-stream|-streaming)";
+    private string nameRegex = "(?<=\\/live\\/)(.*)(?=-live-stream|-streaming)";
     private HtmlNode html;
 
     public async Task<List<TreeViewItemModel>> GetExpandedItems(TreeViewDataType treeViewDataType, string endpoint)
     {
-        if (treeViewDataType == TreeViewDataType.Page) 
+        if (treeViewDataType == TreeViewDataType.Site) 
             return GetPageSections();
        
         html = await HtmlService.GetHtml(baseUrl);

@@ -22,8 +22,8 @@ public class CricfreeParser
 
     public async Task<List<TreeViewItemModel>> GetExpandedItems(TreeViewDataType treeViewDataType, string endpoint)
     {
-        // The Page level needs no network request; the two section nodes are built locally.
-        if (treeViewDataType == TreeViewDataType.Page) 
+        // The Site level needs no network request; the two section nodes are built locally.
+        if (treeViewDataType == TreeViewDataType.Site) 
             return GetPageSections();
        
         html = await HtmlService.GetHtml(baseUrl);

@@ -31,7 +31,7 @@ public class FreeStreamsParser
 
     public async Task<List<TreeViewItemModel>> GetExpandedItems(TreeViewDataType treeViewDataType, string endpoint)
     {
-        if (treeViewDataType == TreeViewDataType.Page) return GetPageSections();
+        if (treeViewDataType == TreeViewDataType.Site) return GetPageSections();
         
         switch (treeViewDataType)
         {

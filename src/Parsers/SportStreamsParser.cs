@@ -20,8 +20,8 @@ public class SportStreamsParser
 
     public async Task<List<TreeViewItemModel>> GetExpandedItems(TreeViewDataType treeViewDataType, string endpoint)
     {
-        // At the Page level the endpoint is used as the URL to fetch.
-        if (treeViewDataType == TreeViewDataType.Page)
+        // At the Site level the endpoint is used as the URL to fetch.
+        if (treeViewDataType == TreeViewDataType.Site)
         {
             return await GetSports(endpoint);
         }

@@ -10,7 +10,7 @@ namespace SportsTree.CoreLibrary.Parsers;
 
 public class VIPLeagueParser
 {
-    private string baseUrl = SiteData.VIPLeagueBaseUrl;
+    protected string baseUrl = SiteData.VIPLeagueBaseUrl;
 
     public async Task<List<TreeViewItemModel>?> GetExpandedItems(TreeViewDataType treeViewDataType, string endpoint)
     {
