@@ -158,13 +158,11 @@ public class FreeStreamsParser
             {
                 var eventName = "Error parsing event name";
                 var eventTime = "";
-                var eventDataId = "";
+                var eventDataId = dataId.ToString();
                 try
                 {
                     eventName = row.CssSelect("td.event-title").First().InnerText.Trim()
                         .Replace("\n", " ");
-                    // Set before the time lookup so a row with a title but no time still links to
-                    // its cached links.
                     eventDataId = dataId.ToString();
                     try
                     {
@@ -194,6 +192,7 @@ public class FreeStreamsParser
         }
         catch
         {
+            EventsHandler.InvokeUpdateStatusTextEvent("Error parsing event rows");
         }
         return items;
     }

@@ -81,9 +81,7 @@ public class StreamToWatchParser
 
     private async Task<List<TreeViewItemModel>?> GetEvents(string endpoint)
     {
-        // Parses the site root rather than endpoint, so every sport expands to the same full event
-        // table.
-        HtmlAgilityPack.HtmlNode? documentNode = await HtmlService.GetHtml(baseUrl);
+        HtmlAgilityPack.HtmlNode? documentNode = await HtmlService.GetHtml(endpoint);
         if (documentNode is null) return null;
         List<TreeViewItemModel> rows = new();
 
@@ -139,14 +137,9 @@ public class StreamToWatchParser
 
     private async Task<List<TreeViewItemModel>?> GetTvChannels(string endpoint)
     {
-        HtmlAgilityPack.HtmlNode? documentNode = await HtmlService.GetHtml(baseUrl);
+        HtmlAgilityPack.HtmlNode? documentNode = await HtmlService.GetHtml(endpoint);
         if (documentNode is null) return null;
         List<TreeViewItemModel> rows = new();
-
-        // Declared outside the loop, so a failed row repeats the previous channel's text and link
-        // instead of the placeholder; only a first-row failure shows the placeholder.
-        string channelText = "Error parsing channel name";
-        string channelLink = "Error parsing channel link";
 
         try
         {
@@ -154,6 +147,9 @@ public class StreamToWatchParser
 
             foreach (HtmlAgilityPack.HtmlNode item in mainNavigation)
             {
+                string channelText = "Error parsing channel name";
+                string channelLink = "Error parsing channel link";
+
                 try
                 {
                     channelText = item.InnerText.Trim();

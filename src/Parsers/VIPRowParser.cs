@@ -89,9 +89,9 @@ public class VIPRowParser
                 try
                 {
                     categoryText = item.CssSelect("span").Last().InnerText;
-                    // Relative hrefs are resolved against the category page's own URL, since these
+                    // Relative hrefs are resolved against the category page's host, since these
                     // links may belong to another host.
-                    categoryLink = $"{item.Attributes["href"].Value.StartWithHttp(endpoint)}";
+                    categoryLink = $"{item.Attributes["href"].Value.StartWithHttp(new Uri(endpoint).GetLeftPart(UriPartial.Authority))}";
                 }
                 catch { }
 

@@ -69,8 +69,11 @@ public class SiteTests : IClassFixture<ProxyFixture>
         Assert.Equal(["Sport|Channels|Channels", "Sport|Events|Events"], await Expand(SiteName.FreeStreams, TreeViewDataType.Site, SiteLink(SiteName.FreeStreams)));
         Assert.Equal(["Link|BT Sport|https://freestreams-live1.tv/live-tv/bt-sport", "Link|Sky Sports|https://freestreams-live1.tv/live-tv/sky-sports"],
             await Expand(SiteName.FreeStreams, TreeViewDataType.Sport, "Channels"));
-        Assert.Equal(["Event|Arsenal vs Chelsea  (20:00)|0", "Event|Liverpool vs Everton|1"], await Expand(SiteName.FreeStreams, TreeViewDataType.Sport, "Events"));
+        Assert.Equal(["Event|Arsenal vs Chelsea  (20:00)|0", "Event|Liverpool vs Everton|1", "Event|Error parsing event name|2"],
+            await Expand(SiteName.FreeStreams, TreeViewDataType.Sport, "Events"));
         Assert.Equal(["Link|Link 1|https://freestreams-live1.tv/stream/2", "Link|Link 2|https://mirror.example/2"], await Expand(SiteName.FreeStreams, TreeViewDataType.Event, "1"));
+        // A row without a title cell, such as a day separator, still links to its own (empty) list.
+        Assert.Empty(await Expand(SiteName.FreeStreams, TreeViewDataType.Event, "2"));
     }
 
     [Fact]
@@ -106,9 +109,9 @@ public class SiteTests : IClassFixture<ProxyFixture>
     {
         Assert.Equal(["Sport|Football|https://www.viprow.nu/sports-football", "Category|More sports|https://mirror.example/sports"],
             await Expand(SiteName.VIPRow, TreeViewDataType.Site, SiteLink(SiteName.VIPRow)));
-        Assert.Equal(["Sport|Darts|https://mirror.example/sports/darts"], await Expand(SiteName.VIPRow, TreeViewDataType.Category, "https://mirror.example/sports"));
+        Assert.Equal(["Sport|Darts|https://mirror.example/darts"], await Expand(SiteName.VIPRow, TreeViewDataType.Category, "https://mirror.example/sports"));
         Assert.Equal([$"Link|World Final  ({eventTime})|https://mirror.example/darts/world-final"],
-            await Expand(SiteName.VIPRow, TreeViewDataType.Sport, "https://mirror.example/sports/darts"));
+            await Expand(SiteName.VIPRow, TreeViewDataType.Sport, "https://mirror.example/darts"));
     }
 
     [Fact]
