@@ -163,7 +163,6 @@ public class FreeStreamsParser
                 {
                     eventName = row.CssSelect("td.event-title").First().InnerText.Trim()
                         .Replace("\n", " ");
-                    eventDataId = dataId.ToString();
                     try
                     {
                         eventTime = row.CssSelect("td.matchtime").First().InnerText.Trim();
@@ -171,7 +170,6 @@ public class FreeStreamsParser
                     catch {}
                     
                     if (eventTime != "") eventName = $"{eventName}  ({eventTime})";
-                    eventDataId = dataId.ToString();
                 }
                 catch
                 {
