@@ -1,4 +1,4 @@
-using Microsoft.AspNetCore.Components;
+using HtmlAgilityPack;
 using ScrapySharp.Extensions;
 using SportsTree.CoreLibrary.Data;
 using SportsTree.CoreLibrary.Handlers;
@@ -37,15 +37,15 @@ public class StreamToWatchParser
     /// </summary>
     private async Task<List<TreeViewItemModel>?> GetSports(string endpoint)
     {
-        HtmlAgilityPack.HtmlNode? documentNode = await HtmlService.GetHtml(baseUrl);
+        HtmlNode? documentNode = await HtmlService.GetHtml(baseUrl);
         if (documentNode is null) return null;
         List<TreeViewItemModel> rows = new();
 
         try
         {
-            List<HtmlAgilityPack.HtmlNode> mainNavigation = documentNode.CssSelect("div.dropdown").First().CssSelect("a").ToList();
+            List<HtmlNode> mainNavigation = documentNode.CssSelect("div.dropdown").First().CssSelect("a").ToList();
 
-            foreach (HtmlAgilityPack.HtmlNode item in mainNavigation)
+            foreach (HtmlNode item in mainNavigation)
             {
                 string sportText = "Error parsing sport name";
                 string sportLink = "";
@@ -81,15 +81,15 @@ public class StreamToWatchParser
 
     private async Task<List<TreeViewItemModel>?> GetEvents(string endpoint)
     {
-        HtmlAgilityPack.HtmlNode? documentNode = await HtmlService.GetHtml(endpoint);
+        HtmlNode? documentNode = await HtmlService.GetHtml(endpoint);
         if (documentNode is null) return null;
         List<TreeViewItemModel> rows = new();
 
         try
         {
-            List<HtmlAgilityPack.HtmlNode> rowsToParse = documentNode.CssSelect("tr.stream-box").ToList();
+            List<HtmlNode> rowsToParse = documentNode.CssSelect("tr.stream-box").ToList();
 
-            foreach (HtmlAgilityPack.HtmlNode item in rowsToParse)
+            foreach (HtmlNode item in rowsToParse)
             {
                 TreeViewItemModel row = new();
 
@@ -99,7 +99,7 @@ public class StreamToWatchParser
 
                 try
                 {
-                    HtmlAgilityPack.HtmlNode link = item.CssSelect("button.title-t-a").First();
+                    HtmlNode link = item.CssSelect("button.title-t-a").First();
                     eventText = link.InnerText.Trim();
                     // The title button carries its target in a single-quoted href inside its
                     // markup, so the link is pulled from OuterHtml with a regex rather than read
@@ -137,15 +137,15 @@ public class StreamToWatchParser
 
     private async Task<List<TreeViewItemModel>?> GetTvChannels(string endpoint)
     {
-        HtmlAgilityPack.HtmlNode? documentNode = await HtmlService.GetHtml(endpoint);
+        HtmlNode? documentNode = await HtmlService.GetHtml(endpoint);
         if (documentNode is null) return null;
         List<TreeViewItemModel> rows = new();
 
         try
         {
-            List<HtmlAgilityPack.HtmlNode> mainNavigation = documentNode.CssSelect("div.streams").First().CssSelect("a").ToList();
+            List<HtmlNode> mainNavigation = documentNode.CssSelect("div.streams").First().CssSelect("a").ToList();
 
-            foreach (HtmlAgilityPack.HtmlNode item in mainNavigation)
+            foreach (HtmlNode item in mainNavigation)
             {
                 string channelText = "Error parsing channel name";
                 string channelLink = "Error parsing channel link";
