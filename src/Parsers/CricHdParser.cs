@@ -16,7 +16,8 @@ namespace SportsTree.CoreLibrary.Parsers;
 /// Parses crichd.live; channel names are derived from link slugs rather than page text.
 /// </summary>
 public class CricHdParser
-{private string baseUrl = "https://www.crichd.live";
+{
+    private string baseUrl = SiteData.CricHdBaseUrl;
     /// <summary>
     /// Captures the slug between "/live/" and "-live-stream" or "-streaming" in a channel URL.
     /// </summary>

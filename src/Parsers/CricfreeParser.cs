@@ -17,7 +17,7 @@ namespace SportsTree.CoreLibrary.Parsers;
 /// </summary>
 public class CricfreeParser
 {
-    private string baseUrl = "https://cricfree.pw";
+    private string baseUrl = SiteData.CricfreeBaseUrl;
     private HtmlNode html;
 
     public async Task<List<TreeViewItemModel>> GetExpandedItems(TreeViewDataType treeViewDataType, string endpoint)

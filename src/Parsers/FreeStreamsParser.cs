@@ -17,11 +17,11 @@ namespace SportsTree.CoreLibrary.Parsers;
 /// </summary>
 public class FreeStreamsParser
 {
-    private string baseUrl = "https://freestreams-live1.tv";
+    private string baseUrl = SiteData.FreeStreamsBaseUrl;
     /// <summary>
     /// Channels come from a separate page, while events are read from the base URL.
     /// </summary>
-    private string channelsUrl = $"https://freestreams-live1.tv/live-tv/";
+    private string channelsUrl = $"{SiteData.FreeStreamsBaseUrl}/live-tv/";
     private HtmlNode html;
     /// <summary>
     /// Static, so indices written by one instance's GetEvents are read by any instance expanding an

@@ -16,7 +16,7 @@ namespace SportsTree.CoreLibrary.Parsers;
 /// </summary>
 public class SportStreamsParser
 {
-    private string baseUrl = "https://socceronline.me/epl-streams";
+    private string baseUrl = SiteData.SportStreamsBaseUrl;
 
     public async Task<List<TreeViewItemModel>> GetExpandedItems(TreeViewDataType treeViewDataType, string endpoint)
     {
