@@ -43,7 +43,7 @@ public class BosscastParser
                 try
                 {
                     channelText = item.InnerText.Trim();
-                    channelLink = $"{item.Attributes["href"].Value.StartWithHttp(baseUrl)}";
+                    channelLink = item.Attributes["href"].Value.StartWithHttp(baseUrl);
                 }
                 catch { }
 
@@ -59,7 +59,7 @@ public class BosscastParser
         }
         catch
         {
-            EventsHandler.InvokeUpdateStatusTextEvent($"Error parsing channel rows");
+            EventsHandler.InvokeUpdateStatusTextEvent("Error parsing channel rows");
         }
 
         return rows.OrderBy(x => x.TreeViewText).ToList();

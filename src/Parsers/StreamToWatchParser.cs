@@ -55,7 +55,7 @@ public class StreamToWatchParser
                 try
                 {
                     sportText = item.InnerText.Trim();
-                    sportLink = $"{item.Attributes["href"].Value.StartWithHttp(baseUrl)}";
+                    sportLink = item.Attributes["href"].Value.StartWithHttp(baseUrl);
                 }
                 catch { }
 
@@ -71,7 +71,7 @@ public class StreamToWatchParser
         }
         catch
         {
-            EventsHandler.InvokeUpdateStatusTextEvent($"Error parsing sport rows");
+            EventsHandler.InvokeUpdateStatusTextEvent("Error parsing sport rows");
         }
 
         // Sorted by display text, so a row that failed to parse sorts among the others under its
@@ -91,8 +91,6 @@ public class StreamToWatchParser
 
             foreach (HtmlNode item in rowsToParse)
             {
-                TreeViewItemModel row = new();
-
                 string eventText = "Error parsing event name";
                 string eventLink = "";
                 string eventStatus = "";
@@ -117,7 +115,7 @@ public class StreamToWatchParser
                     eventText += $"  ({eventStatus})";
                 }
 
-                row = new()
+                TreeViewItemModel row = new()
                 {
                     TreeViewText = eventText,
                     TreeViewLink = eventLink,
@@ -129,7 +127,7 @@ public class StreamToWatchParser
         }
         catch
         {
-            EventsHandler.InvokeUpdateStatusTextEvent($"Error parsing event rows");
+            EventsHandler.InvokeUpdateStatusTextEvent("Error parsing event rows");
         }
 
         return rows;
@@ -153,7 +151,7 @@ public class StreamToWatchParser
                 try
                 {
                     channelText = item.InnerText.Trim();
-                    channelLink = $"{item.Attributes["href"].Value.StartWithHttp(baseUrl)}";
+                    channelLink = item.Attributes["href"].Value.StartWithHttp(baseUrl);
                 }
                 catch { }
 
@@ -169,7 +167,7 @@ public class StreamToWatchParser
         }
         catch
         {
-            EventsHandler.InvokeUpdateStatusTextEvent($"Error parsing TV Channels");
+            EventsHandler.InvokeUpdateStatusTextEvent("Error parsing TV Channels");
         }
 
         return rows;

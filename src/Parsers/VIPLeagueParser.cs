@@ -42,7 +42,7 @@ public class VIPLeagueParser
                 try
                 {
                     sportText = item.InnerText.Trim();
-                    sportLink = $"{item.Attributes["href"].Value.StartWithHttp(baseUrl)}";
+                    sportLink = item.Attributes["href"].Value.StartWithHttp(baseUrl);
                 }
                 catch { }
 
@@ -58,7 +58,7 @@ public class VIPLeagueParser
         }
         catch
         {
-            EventsHandler.InvokeUpdateStatusTextEvent($"Error parsing sport rows");
+            EventsHandler.InvokeUpdateStatusTextEvent("Error parsing sport rows");
         }
 
         return rows.OrderBy(x => x.TreeViewText).ToList();
@@ -85,7 +85,7 @@ public class VIPLeagueParser
                     // Uses the anchor's last child node as the event name; if that is a whitespace
                     // text node the name comes out empty.
                     eventText = item.LastChild.InnerText.Trim();
-                    eventLink = $"{item.Attributes["href"].Value.StartWithHttp(baseUrl)}";
+                    eventLink = item.Attributes["href"].Value.StartWithHttp(baseUrl);
 
                     // When several spans carry a "content" attribute, the last one wins.
                     foreach (HtmlNode child in item.CssSelect("span"))
@@ -94,7 +94,7 @@ public class VIPLeagueParser
                         {
                             // Formats the time with the BuffStreams rules, not a VIPLeague entry
                             // of SiteName.
-                            eventTime = $"{child.Attributes["content"].Value.Trim().GetDateTime(SiteName.BuffStreams)}";
+                            eventTime = child.Attributes["content"].Value.Trim().GetDateTime(SiteName.BuffStreams);
                         }
                     }
                 }
@@ -117,7 +117,7 @@ public class VIPLeagueParser
         }
         catch
         {
-            EventsHandler.InvokeUpdateStatusTextEvent($"Error parsing event rows");
+            EventsHandler.InvokeUpdateStatusTextEvent("Error parsing event rows");
         }
 
         return rows;

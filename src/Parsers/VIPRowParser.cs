@@ -49,7 +49,7 @@ public class VIPRowParser
                 try
                 {
                     sportText = item.InnerText.Trim();
-                    sportLink = $"{item.Attributes["href"].Value.StartWithHttp(baseUrl)}";
+                    sportLink = item.Attributes["href"].Value.StartWithHttp(baseUrl);
                 }
                 catch { }
 
@@ -65,7 +65,7 @@ public class VIPRowParser
         }
         catch
         {
-            EventsHandler.InvokeUpdateStatusTextEvent($"Error parsing sport rows");
+            EventsHandler.InvokeUpdateStatusTextEvent("Error parsing sport rows");
         }
 
         return rows.OrderBy(x => x.TreeViewText).ToList();
@@ -91,7 +91,7 @@ public class VIPRowParser
                     categoryText = item.CssSelect("span").Last().InnerText;
                     // Relative hrefs are resolved against the category page's host, since these
                     // links may belong to another host.
-                    categoryLink = $"{item.Attributes["href"].Value.StartWithHttp(new Uri(endpoint).GetLeftPart(UriPartial.Authority))}";
+                    categoryLink = item.Attributes["href"].Value.StartWithHttp(new Uri(endpoint).GetLeftPart(UriPartial.Authority));
                 }
                 catch { }
 
@@ -107,7 +107,7 @@ public class VIPRowParser
         }
         catch
         {
-            EventsHandler.InvokeUpdateStatusTextEvent($"Error parsing event rows");
+            EventsHandler.InvokeUpdateStatusTextEvent("Error parsing event rows");
         }
 
         return rows;
@@ -135,7 +135,7 @@ public class VIPRowParser
                 try
                 {
                     eventText = item.LastChild.InnerText.Trim();
-                    eventLink = $"{item.Attributes["href"].Value.StartWithHttp(beginningOfEndpoint)}";
+                    eventLink = item.Attributes["href"].Value.StartWithHttp(beginningOfEndpoint);
 
                     foreach (HtmlNode child in item.CssSelect("span"))
                     {
@@ -143,7 +143,7 @@ public class VIPRowParser
                         {
                             // Times are formatted with the VIPRow rules; an empty string means no
                             // time suffix is shown.
-                            eventTime = $"{child.Attributes["content"].Value.Trim().GetDateTime(SiteName.VIPRow)}";
+                            eventTime = child.Attributes["content"].Value.Trim().GetDateTime(SiteName.VIPRow);
                         }
                     }
                 }
@@ -166,7 +166,7 @@ public class VIPRowParser
         }
         catch
         {
-            EventsHandler.InvokeUpdateStatusTextEvent($"Error parsing event rows");
+            EventsHandler.InvokeUpdateStatusTextEvent("Error parsing event rows");
         }
 
         return rows;
