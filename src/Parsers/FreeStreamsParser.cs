@@ -197,8 +197,7 @@ public class FreeStreamsParser
 
     private void GetEventLinks(HtmlNode tableRow)
     {
-        // This local list shadows the static field, which is written only on the last line.
-        var eventLinks = new List<TreeViewItemModel>();
+        var rowLinks = new List<TreeViewItemModel>();
         var links = tableRow.CssSelect("a");
         
         foreach (var link in links)
@@ -222,11 +221,11 @@ public class FreeStreamsParser
                 TreeViewDataType = TreeViewDataType.Link.ToString()
             };
 
-            eventLinks.Add(eventLink);
+            rowLinks.Add(eventLink);
         }
         
         // Appended even when the row has no anchors, so an empty list still holds that row's
         // index.
-        FreeStreamsParser.eventLinks.Add(eventLinks);
+        eventLinks.Add(rowLinks);
     }
 }

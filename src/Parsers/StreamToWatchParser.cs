@@ -141,9 +141,9 @@ public class StreamToWatchParser
 
         try
         {
-            List<HtmlNode> mainNavigation = documentNode.CssSelect("div.streams").First().CssSelect("a").ToList();
+            List<HtmlNode> channelAnchors = documentNode.CssSelect("div.streams").First().CssSelect("a").ToList();
 
-            foreach (HtmlNode item in mainNavigation)
+            foreach (HtmlNode item in channelAnchors)
             {
                 string channelText = "Error parsing channel name";
                 string channelLink = "Error parsing channel link";
