@@ -14,7 +14,7 @@ public class SiteData
     public const string VIPLeagueBaseUrl = "https://www.vipleague.st";
     public const string VIPRowBaseUrl = "https://www.viprow.nu";
     /// <summary>
-    /// Proxy prefix, presumably prepended to page URLs so the browser-hosted app can fetch other
+    /// Proxy prefix that HtmlService prepends to page URLs so the browser-hosted app can fetch other
     /// origins.
     /// </summary>
     public const string CorsUrl = "https://api.codetabs.com/v1/proxy?quest=";
